@@ -356,6 +356,13 @@ namespace t4
 					NRow++;
 				}
 			}
+
+			// The layers left above the compacted ones are emptied.
+			for (; a < Size[3]; a++)
+				for (int x = 0; x < Size[0]; x++)
+					for (int y = 0; y < Size[1]; y++)
+						for (int z = 0; z < Size[2]; z++)
+							Field[x, y, z, a] = 0;
 		}
 
 		// TopViewの更新

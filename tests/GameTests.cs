@@ -209,6 +209,20 @@ namespace t4.Tests
 		}
 
 		[Test]
+		public void ClearingALayerEmptiesTheLayersLeftAbove()
+		{
+			T4 game = new T4("4", "3x3x3");
+			game.Load(SaveFile(3, LineW, Cell, new int[] {0, 0, 0, 13}, Column));
+
+			Assert.IsTrue(game.Drop());
+			Assert.AreEqual(1, game.NRow);
+			for (int x = 0; x < 3; x++)
+				for (int y = 0; y < 3; y++)
+					for (int z = 0; z < 3; z++)
+						Assert.AreEqual((x | y | z) == 0 ? 15 : 0, game.TopView[x, y, z]);
+		}
+
+		[Test]
 		public void DropEndsTheGameWhenTheNewPieceCannotBePlaced()
 		{
 			T4 game = new T4("4", "3x3x3");
