@@ -74,12 +74,12 @@ namespace t4
 
 			// g takes an axis for each of x, y, z, w, and s a sign for each: those that take
 			// each axis once are all the turns and mirror images. Only those whose sizes along
-			// x, y, z, w rise are compared.
+			// x, y, z, w fall are compared, so that a piece comes in flat along w.
 			for (int g = 0; g < 256; g++)
 			{
 				int[] ax = {g & 3, g >> 2 & 3, g >> 4 & 3, g >> 6 & 3};
 				if ((1 << ax[0] | 1 << ax[1] | 1 << ax[2] | 1 << ax[3]) != 15
-					|| size[ax[0]] > size[ax[1]] || size[ax[1]] > size[ax[2]] || size[ax[2]] > size[ax[3]])
+					|| size[ax[0]] < size[ax[1]] || size[ax[1]] < size[ax[2]] || size[ax[2]] < size[ax[3]])
 					continue;
 				for (int s = 0; s < 16; s++)
 				{
