@@ -30,8 +30,7 @@ namespace t4
 						for (int d = -1; d <= 1; d += 2)
 						{
 							int[] c = new int[fig.Length + 4];
-							for (int t = 1; t < fig.Length; t++)
-								c[t] = fig[t];
+							Array.Copy(fig, c, fig.Length);
 							for (int a = 0; a < 4; a++)
 								c[fig.Length + a] = fig[i - (i - 1) % 4 + a];
 							c[fig.Length + (i - 1) % 4] += d;
