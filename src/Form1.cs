@@ -733,8 +733,8 @@ namespace t4
 		private void DrawFig(int[] fig, Graphics gr)
 		{
 			gr.Clear(Color.Black);
-			System.Drawing.Brush whiteBrush = new SolidBrush(Color.White);
-			Pen wPen = new Pen(Color.White, 1.0f);
+			System.Drawing.Brush whiteBrush = Brushes.White;
+			Pen wPen = Pens.White;
 
 			int minx = System.Int32.MaxValue;
 			int maxx = System.Int32.MinValue;
@@ -832,8 +832,8 @@ namespace t4
 			// The left strip is a legend of 16 w levels, colours 0 to 15. The outlined slot above
 			// them marks level 16.
 			for(int i=0; i<16; i++)
-				gr.FillRectangle(new SolidBrush(colors[i]), 2, 576-24*i, 32, 20);
-			gr.DrawRectangle(new Pen(Color.Black, 1.0f), 2, 576-24*16, 32, 20);
+				using(Brush b = new SolidBrush(colors[i])) gr.FillRectangle(b, 2, 576-24*i, 32, 20);
+			gr.DrawRectangle(Pens.Black, 2, 576-24*16, 32, 20);
 
 			int[] dims = Game.Size;
 
@@ -859,9 +859,9 @@ namespace t4
 						points[4] = new Point(xx,yy-2*cell+2);
 						points[5] = new Point(xx,yy-cell);
 
-						gr.FillPolygon(new SolidBrush(colors[c]), points);
-						if(x>0) gr.DrawLine(new Pen(Color.Black, 1.0f), xx,yy-3*cell/2, xx-(dims[2]-1)*cell,yy-3*cell/2);
-						if(y>0) gr.DrawLine(new Pen(Color.Black, 1.0f), xx+3*cell/2,yy, xx+3*cell/2,yy+(dims[2]-1)*cell);
+						using(Brush b = new SolidBrush(colors[c])) gr.FillPolygon(b, points);
+						if(x>0) gr.DrawLine(Pens.Black, xx,yy-3*cell/2, xx-(dims[2]-1)*cell,yy-3*cell/2);
+						if(y>0) gr.DrawLine(Pens.Black, xx+3*cell/2,yy, xx+3*cell/2,yy+(dims[2]-1)*cell);
 					}
 
 			int[] fig = Game.Fig;
@@ -877,7 +877,7 @@ namespace t4
 				int yr = lefty-cell*((dims[2]+1)*yy+zz+1);
 
 				// Marks the w level of every piece cell in the legend strip.
-				gr.FillEllipse(new SolidBrush(Color.Black), 38, 554-24*ww, 16, 16);
+				gr.FillEllipse(Brushes.Black, 38, 554-24*ww, 16, 16);
 
 				// Only the cell with the highest w in each (x, y, z) column is drawn, so higher
 				// cells are never hidden by lower ones. Its colour is colors[ww+1], which needs ww
@@ -893,7 +893,7 @@ namespace t4
 						break;
 					}
 				if(f)
-					gr.FillEllipse(new SolidBrush(colors[ww+1]), xr+cell/2-10, yr-cell/2-6, 16, 16);
+					using(Brush b = new SolidBrush(colors[ww+1])) gr.FillEllipse(b, xr+cell/2-10, yr-cell/2-6, 16, 16);
 			}
 		}
 
@@ -965,17 +965,24 @@ namespace t4
 			DialogResult dr = fd.ShowDialog();
 			if(dr == DialogResult.OK)
 			{
-				// Any error while loading is ignored, and FileName changes only after a successful
-				// load. The ID label is refreshed either way.
+				// A load that fails is reported and the game is put back as it was, from a copy
+				// saved first. FileName changes only after a successful load. The ID label is
+				// refreshed either way.
+				string copy = System.IO.Path.GetTempFileName();
+				Game.Save(copy);
 				try
 				{
 					Game.Load(fd.FileName);
 					FileName = fd.FileName;
 				}
-				catch(Exception)
+				catch(Exception ex)
 				{
+					Game.Load(copy);
+					MessageBox.Show(ex.Message, "Load");
 				}
+				System.IO.File.Delete(copy);
 			}
+			fd.Dispose();
 			t_GameID.Text = String.Format("GameID={0}", Game.ID);
 			Refresh();
 		}
@@ -990,16 +997,18 @@ namespace t4
 			DialogResult dr = fd.ShowDialog();
 			if(dr == DialogResult.OK)
 			{
-				// Save errors are ignored in the same way as load errors.
+				// A save that fails is reported, so the player knows the game was not saved.
 				try
 				{
 					Game.Save(fd.FileName);
 					FileName = fd.FileName;
 				}
-				catch(Exception)
+				catch(Exception ex)
 				{
+					MessageBox.Show(ex.Message, "Save");
 				}
 			}			
+			fd.Dispose();
 		}
 
 		/// <summary>

@@ -432,61 +432,62 @@ namespace t4
 
 		public void Load(string fn)
 		{
-			FileStream fs = new FileStream(fn, FileMode.Open);
-			BinaryReader br = new BinaryReader(fs);
-
-			int i = br.ReadInt32();
-			// Wrong header leaves the current game untouched.
-			if (i != 0x00525353)
+			using (FileStream fs = new FileStream(fn, FileMode.Open))
+			using (BinaryReader br = new BinaryReader(fs))
 			{
+				int i = br.ReadInt32();
+				// Wrong header leaves the current game untouched.
+				if (i != 0x00525353)
+				{
+					br.Close();
+					fs.Close();
+					return;
+				}
+
+				n_set = br.ReadInt32();
+				// Set must be reloaded before pieces are drawn from it again.
+				InitSet();
+
+				Size[0] = br.ReadInt32();
+				Size[1] = br.ReadInt32();
+				Size[2] = br.ReadInt32();
+				Size[3] = br.ReadInt32();
+				MinSize = Math.Min(Math.Min(Size[0], Size[1]), Size[2]);
+				NBlock = br.ReadInt32();
+				NRow = br.ReadInt32();
+				seed = br.ReadUInt32();
+				seed0 = br.ReadUInt32();
+
+				int n = br.ReadInt32();
+				Fig = new int[n];
+				for (int z = 0; z < n; z++)
+					Fig[z] = br.ReadInt32();
+
+				n = br.ReadInt32();
+				Next = new int[n];
+				for (int z = 0; z < n; z++)
+					Next[z] = br.ReadInt32();
+
+				for (int z = 0; z < 4; z++)
+					FigPos[z] = br.ReadInt32();
+
+				Field = new byte[Size[0], Size[1], Size[2], Size[3]];
+				TopView = new int[Size[0], Size[1], Size[2]];
+				for (int z = 0; z < Size[3]; z++)
+					for (int x = 0; x < Size[2]; x++)
+						for (int y = 0; y < Size[1]; y++)
+							for (int _x = 0; _x < Size[0]; _x++)
+							{
+								byte b = br.ReadByte();
+								Field[_x, y, x, z] = b;
+
+								if (b != 0)
+									TopView[_x, y, x] = z + 1;
+							}
+
 				br.Close();
 				fs.Close();
-				return;
 			}
-
-			n_set = br.ReadInt32();
-			// Set must be reloaded before pieces are drawn from it again.
-			InitSet();
-
-			Size[0] = br.ReadInt32();
-			Size[1] = br.ReadInt32();
-			Size[2] = br.ReadInt32();
-			Size[3] = br.ReadInt32();
-			MinSize = Math.Min(Math.Min(Size[0], Size[1]), Size[2]);
-			NBlock = br.ReadInt32();
-			NRow = br.ReadInt32();
-			seed = br.ReadUInt32();
-			seed0 = br.ReadUInt32();
-
-			int n = br.ReadInt32();
-			Fig = new int[n];
-			for (int z = 0; z < n; z++)
-				Fig[z] = br.ReadInt32();
-
-			n = br.ReadInt32();
-			Next = new int[n];
-			for (int z = 0; z < n; z++)
-				Next[z] = br.ReadInt32();
-
-			for (int z = 0; z < 4; z++)
-				FigPos[z] = br.ReadInt32();
-
-			Field = new byte[Size[0], Size[1], Size[2], Size[3]];
-			TopView = new int[Size[0], Size[1], Size[2]];
-			for (int z = 0; z < Size[3]; z++)
-				for (int x = 0; x < Size[2]; x++)
-					for (int y = 0; y < Size[1]; y++)
-						for (int _x = 0; _x < Size[0]; _x++)
-						{
-							byte b = br.ReadByte();
-							Field[_x, y, x, z] = b;
-
-							if (b != 0)
-								TopView[_x, y, x] = z + 1;
-						}
-
-			br.Close();
-			fs.Close();
 		}
 	}
 }

@@ -97,6 +97,31 @@ namespace t4.Tests
 			}
 		}
 
+		/// <summary>
+		/// Clicks a file button with fn as the dialog's name and accepts each dialog that opens;
+		/// returns their captions.
+		/// </summary>
+		string Answer(string button, string fn)
+		{
+			typeof(Form1).GetField("FileName", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, fn);
+			string said = "";
+			Timer timer = new Timer();
+			timer.Interval = 100;
+			timer.Tick += delegate
+			{
+				foreach (Form f in new System.Collections.ArrayList(Application.OpenForms))
+					if (f != form && f.AcceptButton != null)
+					{
+						said += (said == "" ? "" : ",") + f.Text;
+						f.AcceptButton.PerformClick();
+					}
+			};
+			timer.Start();
+			((Button)form.Controls[button]).PerformClick();
+			timer.Dispose();
+			return said;
+		}
+
 		Bitmap Snap(string name)
 		{
 			Control c = form.Controls[name];
@@ -236,7 +261,7 @@ namespace t4.Tests
 		{
 			((Button)form.Controls["b_Drop"]).PerformClick();
 			string fn = Path.GetTempFileName();
-			Game.Save(fn);
+			Assert.AreEqual("Save As", Answer("b_Save", fn));
 
 			T4 game = new T4("5", "3x3x3");
 			game.Load(fn);
@@ -249,12 +274,15 @@ namespace t4.Tests
 			Game.Drop();
 			game.Drop();
 			Assert.AreEqual(State(Game), State(game));
+
+			// A file that cannot be written is reported.
+			Assert.AreEqual("Save As,Save", Answer("b_Save", "/proc/t4.ttr"));
 		}
 
 		[Test]
 		public void LoadRestoresASavedGameAndRefusesAFileWithoutTheHeader()
 		{
-			Game.Load(SaveFile(3, LineW, Cell, new int[] {0, 0, 0, 13}, Column));
+			Assert.AreEqual("Open", Answer("b_Load", SaveFile(3, LineW, Cell, new int[] {0, 0, 0, 13}, Column)));
 			CollectionAssert.AreEqual(new int[] {3, 3, 3, 16}, Game.Size);
 			Assert.AreEqual(13, Game.TopView[0, 0, 0]);
 			Assert.AreEqual(14, Game.TopView[1, 0, 0]);
@@ -264,6 +292,15 @@ namespace t4.Tests
 			string fn = Path.GetTempFileName();
 			File.WriteAllBytes(fn, new byte[1000]);
 			Game.Load(fn);
+			Assert.AreEqual("3,0,0,0,0,0,0,0,1,0,0,0,2|0,0,0,13|1,0,0,0,0", State(Game));
+
+			// A save of a 5x5x5 game that ends early is reported, and the game stays as it was.
+			byte[] five = File.ReadAllBytes(SaveFile(5, Stairs, Cell, new int[] {1, 1, 1, 8}, (x, y, z, w) => false));
+			Array.Resize(ref five, 60);
+			File.WriteAllBytes(fn, five);
+			Assert.AreEqual("Open,Load", Answer("b_Load", fn));
+			CollectionAssert.AreEqual(new int[] {3, 3, 3, 16}, Game.Size);
+			Assert.AreEqual(13, Game.TopView[0, 0, 0]);
 			Assert.AreEqual("3,0,0,0,0,0,0,0,1,0,0,0,2|0,0,0,13|1,0,0,0,0", State(Game));
 		}
 	}
