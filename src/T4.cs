@@ -438,11 +438,7 @@ namespace t4
 				int i = br.ReadInt32();
 				// Wrong header leaves the current game untouched.
 				if (i != 0x00525353)
-				{
-					br.Close();
-					fs.Close();
 					return;
-				}
 
 				n_set = br.ReadInt32();
 				// Set must be reloaded before pieces are drawn from it again.
@@ -484,9 +480,6 @@ namespace t4
 								if (b != 0)
 									TopView[_x, y, x] = z + 1;
 							}
-
-				br.Close();
-				fs.Close();
 			}
 		}
 	}
