@@ -420,11 +420,11 @@ namespace t4
 
 			// Writes with axis 0 innermost and the vertical axis outermost; Load must read in the
 			// same order.
-			for (int z = 0; z < Size[3]; z++)
-				for (int x = 0; x < Size[2]; x++)
+			for (int w = 0; w < Size[3]; w++)
+				for (int z = 0; z < Size[2]; z++)
 					for (int y = 0; y < Size[1]; y++)
-						for (int _x = 0; _x < Size[0]; _x++)
-							bw.Write(Field[_x, y, x, z]);
+						for (int x = 0; x < Size[0]; x++)
+							bw.Write(Field[x, y, z, w]);
 
 			bw.Close();
 			fs.Close();
@@ -469,16 +469,16 @@ namespace t4
 
 				Field = new byte[Size[0], Size[1], Size[2], Size[3]];
 				TopView = new int[Size[0], Size[1], Size[2]];
-				for (int z = 0; z < Size[3]; z++)
-					for (int x = 0; x < Size[2]; x++)
+				for (int w = 0; w < Size[3]; w++)
+					for (int z = 0; z < Size[2]; z++)
 						for (int y = 0; y < Size[1]; y++)
-							for (int _x = 0; _x < Size[0]; _x++)
+							for (int x = 0; x < Size[0]; x++)
 							{
 								byte b = br.ReadByte();
-								Field[_x, y, x, z] = b;
+								Field[x, y, z, w] = b;
 
 								if (b != 0)
-									TopView[_x, y, x] = z + 1;
+									TopView[x, y, z] = w + 1;
 							}
 			}
 		}
