@@ -396,7 +396,7 @@ namespace t4
 			FileStream fs = new FileStream(fn,FileMode.Create);
 			BinaryWriter bw = new BinaryWriter(fs);
 
-			bw.Write((int)0x00525353); // ヘッダ
+			bw.Write(0x00525353); // ヘッダ
 			bw.Write(n_set);
 			bw.Write(Size[0]);
 			bw.Write(Size[1]);
