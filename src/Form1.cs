@@ -733,8 +733,6 @@ namespace t4
 		private void DrawFig(int[] fig, Graphics gr)
 		{
 			gr.Clear(Color.Black);
-			System.Drawing.Brush whiteBrush = Brushes.White;
-			Pen wPen = Pens.White;
 
 			int minx = System.Int32.MaxValue;
 			int maxx = System.Int32.MinValue;
@@ -743,13 +741,10 @@ namespace t4
 
 			for(int i=1; i<fig.Length; i+=4)
 			{
-				int xx = fig[i]*12;
-				int yy = fig[i+1];
 				// Each axis gets its own screen direction: x goes right 12 per unit, z goes right
 				// 4 and up 4, and w goes left 19 and up 19. For cell (1,0,0,1), x = 12 - 19 = -7
 				// and y = -19.
-				int crdx1 = xx + fig[i+2]*4 + fig[i+3]*(-3*4-7);
-				int crdz = fig[i];
+				int crdx1 = fig[i]*12 + fig[i+2]*4 + fig[i+3]*(-3*4-7);
 				int crdy1 = fig[i+1]*(-7) + fig[i+2]*(-4) + fig[i+3]*(-3*4-7);
 
 				minx = System.Math.Min(minx, crdx1);
@@ -758,42 +753,36 @@ namespace t4
 				maxy = System.Math.Max(maxy, crdy1);
 			}
 
-			int midx = pCurr.Width;
-			int midy = pCurr.Height;
+			int width = pCurr.Width;
+			int height = pCurr.Height;
 
 			// Offsets that centre the bounding box of the projected cells in the box.
-			int dx = ((midx) - (minx+maxx))/2;
-			int dy = ((midy) - (miny+maxy))/2;
+			int dx = ((width) - (minx+maxx))/2;
+			int dy = ((height) - (miny+maxy))/2;
 
 			// Scale divisor, chosen so the piece fills at most 80% of the box. It is floored at
 			// 0.5, so a small piece is enlarged at most two times.
-			double z=System.Math.Max((maxx-minx)/(1.0*midx*0.8), (maxy-miny)/(1.0*midy*0.8));
-			if(z<0.5) z=0.5;
+			double scale=System.Math.Max((maxx-minx)/(1.0*width*0.8), (maxy-miny)/(1.0*height*0.8));
+			if(scale<0.5) scale=0.5;
 
 			for(int i=1; i<fig.Length; i+=4)
 			{
-				int xx = dx + fig[i]*12;
-				int yy = fig[i+1];
-				int crdx1 = xx + fig[i+2]*4 + fig[i+3]*(-3*4-7);
-				int crdz = fig[i];
+				int crdx1 = dx + fig[i]*12 + fig[i+2]*4 + fig[i+3]*(-3*4-7);
 				int crdy1 = dy + fig[i+1]*(-7) + fig[i+2]*(-4) + fig[i+3]*(-3*4-7);
 
-				crdx1 = (int)((crdx1-pCurr.Width/2)/z) + pCurr.Width/2;
-				crdy1 = (int)((crdy1-pCurr.Height/2)/z) + pCurr.Height/2;
+				crdx1 = (int)((crdx1-pCurr.Width/2)/scale) + pCurr.Width/2;
+				crdy1 = (int)((crdy1-pCurr.Height/2)/scale) + pCurr.Height/2;
 
-				gr.FillRectangle(whiteBrush, crdx1-1, crdy1-1, 3, 3);
+				gr.FillRectangle(Brushes.White, crdx1-1, crdy1-1, 3, 3);
 			}
 
 			for(int ind=1; ind<fig.Length; ind+=4)
 			{
-				int xx = dx + fig[ind]*12;
-				int yy = fig[ind+1];
-				int crdx1 = xx + fig[ind+2]*4 + fig[ind+3]*(-3*4-7);
-				int crdz = fig[ind];
+				int crdx1 = dx + fig[ind]*12 + fig[ind+2]*4 + fig[ind+3]*(-3*4-7);
 				int crdy1 = dy + fig[ind+1]*(-7) + fig[ind+2]*(-4) + fig[ind+3]*(-3*4-7);
 
-				crdx1 = (int)((crdx1-pCurr.Width/2)/z) + pCurr.Width/2;
-				crdy1 = (int)((crdy1-pCurr.Height/2)/z) + pCurr.Height/2;
+				crdx1 = (int)((crdx1-pCurr.Width/2)/scale) + pCurr.Width/2;
+				crdy1 = (int)((crdy1-pCurr.Height/2)/scale) + pCurr.Height/2;
 
 				// Joins each pair of cells at 4D Manhattan distance 1, which means face
 				// neighbours. k starts after ind, so each pair is drawn once.
@@ -804,15 +793,12 @@ namespace t4
 						+ System.Math.Abs(fig[ind+2]-fig[k+2])
 						+ System.Math.Abs(fig[ind+3]-fig[k+3]) == 1 )
 					{
-						int xx2 = dx + fig[k]*12;
-						int yy2 = fig[k+1];
-						int crdx2 = xx2 + fig[k+2]*4 + fig[k+3]*(-3*4-7);
-						int crdz2 = fig[k];
+						int crdx2 = dx + fig[k]*12 + fig[k+2]*4 + fig[k+3]*(-3*4-7);
 						int crdy2 = dy + fig[k+1]*(-7) + fig[k+2]*(-4) + fig[k+3]*(-3*4-7);
-						crdx2 = (int)((crdx2-pCurr.Width/2)/z) + pCurr.Width/2;
-						crdy2 = (int)((crdy2-pCurr.Height/2)/z) + pCurr.Height/2;
+						crdx2 = (int)((crdx2-pCurr.Width/2)/scale) + pCurr.Width/2;
+						crdy2 = (int)((crdy2-pCurr.Height/2)/scale) + pCurr.Height/2;
 
-						gr.DrawLine(wPen, crdx1, crdy1, crdx2, crdy2);
+						gr.DrawLine(Pens.White, crdx1, crdy1, crdx2, crdy2);
 					}
 				}
 			}
