@@ -886,58 +886,57 @@ namespace t4
 		private void Form1_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
 			// Letter keys rotate the piece; each pair of keys uses the same two axes in opposite
-			// order. Numeric-keypad virtual key codes (96 to 105 for 0 to 9, 110 for the decimal
-			// point, 107 for plus) move, exchange, mirror and drop.
-			switch(e.KeyValue)
+			// order. The numeric keypad moves, exchanges, mirrors and drops.
+			switch(e.KeyCode)
 			{
-				case (int)'A':
+				case Keys.A:
 					Game.Rotate(1,2); this.Refresh(); break;
-				case (int)'Q':
+				case Keys.Q:
 					Game.Rotate(2,1); this.Refresh(); break;
-				case (int)'S':
+				case Keys.S:
 					Game.Rotate(2,0); this.Refresh(); break;
-				case (int)'W':
+				case Keys.W:
 					Game.Rotate(0,2); this.Refresh(); break;
-				case (int)'D':
+				case Keys.D:
 					Game.Rotate(1,0); this.Refresh(); break;
-				case (int)'E':
+				case Keys.E:
 					Game.Rotate(0,1); this.Refresh(); break;
-				case (int)'F':
+				case Keys.F:
 					Game.Rotate(3,0); this.Refresh(); break;
-				case (int)'R':
+				case Keys.R:
 					Game.Rotate(0,3); this.Refresh(); break;
-				case (int)'G':
+				case Keys.G:
 					Game.Rotate(1,3); this.Refresh(); break;
-				case (int)'T':
+				case Keys.T:
 					Game.Rotate(3,1); this.Refresh(); break;
-				case (int)'H':
+				case Keys.H:
 					Game.Rotate(2,3); this.Refresh(); break;
-				case (int)'Y':
+				case Keys.Y:
 					Game.Rotate(3,2); this.Refresh(); break;
-				case 100:
+				case Keys.NumPad4:
 					Game.Move(0,-1); this.Refresh(); break;
-				case 102:
+				case Keys.NumPad6:
 					Game.Move(0,1); this.Refresh(); break;
-				case 98:
-				case 101:
+				case Keys.NumPad2:
+				case Keys.NumPad5:
 					Game.Move(1,-1); this.Refresh(); break;
-				case 104:
+				case Keys.NumPad8:
 					Game.Move(1,1); this.Refresh(); break;
-				case 103:
-				case 97:
+				case Keys.NumPad7:
+				case Keys.NumPad1:
 					Game.Move(2,-1); this.Refresh(); break;
-				case 105:
+				case Keys.NumPad9:
 					Game.Move(2,1); this.Refresh(); break;
-				case 99:
+				case Keys.NumPad3:
 					// Axis 3 (w) is the falling axis, so moving -1 along it is "down". The Down
 					// button does the same.
 					Game.Move(3,-1); this.Refresh(); break;
-				case 96:
+				case Keys.NumPad0:
 					Game.Exchange(); this.Refresh(); break;
-				case 110:
+				case Keys.Decimal:
 					Game.Mirror(); this.Refresh(); break;
 
-				case 107: // VK_ADD
+				case Keys.Add:
 					MakeDrop();
 					break;
 			}
