@@ -76,7 +76,7 @@ namespace t4.Tests
 		/// Presses each button and key on the game saved in fn: each must do what its act does
 		/// to that game, and the act must change it.
 		/// </summary>
-		void Press(string fn, string[] buttons, int[] keys, params Action<T4>[] acts)
+		void Press(string fn, string[] buttons, Keys[] keys, params Action<T4>[] acts)
 		{
 			for (int i = 0; i < acts.Length; i++)
 			{
@@ -92,7 +92,7 @@ namespace t4.Tests
 
 				Game.Load(fn);
 				typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
-					.Invoke(form, new object[] {new KeyEventArgs((Keys)keys[i])});
+					.Invoke(form, new object[] {new KeyEventArgs(keys[i])});
 				Assert.AreEqual(State(expected), State(Game), "key " + keys[i]);
 			}
 		}
@@ -177,7 +177,7 @@ namespace t4.Tests
 		{
 			Press(SaveFile(5, Stairs, Cell, new int[] {1, 1, 1, 8}, (x, y, z, w) => false),
 				new string[] {"b_XY", "b_YX", "b_XZ", "b_ZX", "b_YZ", "b_ZY", "b_XW", "b_WX", "b_YW", "b_WY", "b_ZW", "b_WZ"},
-				new int[] {'E', 'D', 'W', 'S', 'A', 'Q', 'R', 'F', 'G', 'T', 'H', 'Y'},
+				new Keys[] {Keys.E, Keys.D, Keys.W, Keys.S, Keys.A, Keys.Q, Keys.R, Keys.F, Keys.G, Keys.T, Keys.H, Keys.Y},
 				g => g.Rotate(0, 1), g => g.Rotate(1, 0), g => g.Rotate(0, 2), g => g.Rotate(2, 0),
 				g => g.Rotate(1, 2), g => g.Rotate(2, 1), g => g.Rotate(0, 3), g => g.Rotate(3, 0),
 				g => g.Rotate(1, 3), g => g.Rotate(3, 1), g => g.Rotate(2, 3), g => g.Rotate(3, 2));
@@ -188,7 +188,8 @@ namespace t4.Tests
 		{
 			Press(SaveFile(5, Stairs, Cell, new int[] {1, 1, 1, 8}, (x, y, z, w) => false),
 				new string[] {"b_XP", "b_XM", "b_YP", "b_YM", "b_YM", "b_ZP", "b_ZM", "b_ZM", "b_Down"},
-				new int[] {102, 100, 104, 98, 101, 105, 97, 103, 99},
+				new Keys[] {Keys.NumPad6, Keys.NumPad4, Keys.NumPad8, Keys.NumPad2, Keys.NumPad5,
+					Keys.NumPad9, Keys.NumPad1, Keys.NumPad7, Keys.NumPad3},
 				g => g.Move(0, 1), g => g.Move(0, -1), g => g.Move(1, 1), g => g.Move(1, -1), g => g.Move(1, -1),
 				g => g.Move(2, 1), g => g.Move(2, -1), g => g.Move(2, -1), g => g.Move(3, -1));
 		}
@@ -197,7 +198,7 @@ namespace t4.Tests
 		public void MirrorAndExchangeButtonsAndKeys()
 		{
 			Press(SaveFile(5, Stairs, Cell, new int[] {1, 1, 1, 8}, (x, y, z, w) => false),
-				new string[] {"b_Mirror", "b_xchg"}, new int[] {110, 96}, g => g.Mirror(), g => g.Exchange());
+				new string[] {"b_Mirror", "b_xchg"}, new Keys[] {Keys.Decimal, Keys.NumPad0}, g => g.Mirror(), g => g.Exchange());
 			Assert.AreEqual(string.Join(",", Stairs), string.Join(",", Game.Next));
 		}
 
@@ -224,7 +225,7 @@ namespace t4.Tests
 			// Layer 0 full but for (0,0,0), one block above it at (2,2,2,1).
 			string fn = SaveFile(3, new int[] {2, 0, 0, 0, 0, 0, 0, 0, 1}, Cell, new int[] {0, 0, 0, 10},
 				(x, y, z, w) => w == 0 ? (x | y | z) != 0 : w == 1 && x + y + z == 6);
-			Press(fn, new string[] {"b_Drop"}, new int[] {107}, g => g.Drop());
+			Press(fn, new string[] {"b_Drop"}, new Keys[] {Keys.Add}, g => g.Drop());
 
 			Assert.AreEqual("Rows: 1,  Blocks: 1", form.Controls["t_result"].Text);
 			Assert.AreEqual(1, Game.TopView[0, 0, 0]);
